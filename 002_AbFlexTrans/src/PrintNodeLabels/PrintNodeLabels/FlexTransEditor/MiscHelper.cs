@@ -1,0 +1,12 @@
+using System.ComponentModel;
+
+namespace AbFlexTransEditor
+{
+    class ProgramSelectionConverter : StringConverter
+    {
+    }
+
+    class LanguageSelectionConverter : StringConverter
+    {
+    }
+}

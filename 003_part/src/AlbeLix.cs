@@ -1,0 +1,978 @@
+using System;
+using System.Collections.Specialized;
+using System.ComponentModel;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Runtime.CompilerServices;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Threading;
+using System.Xml;
+using System.Xml.Serialization;
+using Microsoft.Win32;
+namespace AlbeLix.Serialization
+{
+	public class SerializationHelper
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static bool Serialize(object o, string file)
+		{
+			bool result;
+			using (FileStream fileStream = new FileStream(file, FileMode.Create, FileAccess.Write))
+			{
+				new XmlSerializer(o.GetType()).Serialize(fileStream, o);
+				result = true;
+			}
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static object Deserialize(Type type, string file)
+		{
+			object result;
+			using (FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read))
+			{
+				XmlReaderSettings settings = new XmlReaderSettings
+				{
+					DtdProcessing = DtdProcessing.Prohibit,
+					XmlResolver = null
+				};
+				using (XmlReader xmlReader = XmlReader.Create(fileStream, settings))
+				{
+					result = new XmlSerializer(type).Deserialize(xmlReader);
+				}
+			}
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public SerializationHelper()
+		{
+		}
+	}
+}
+namespace AlbeLix.Language
+{
+	public class LanguageSelection
+	{
+		public const string LANGUAGE_DEFAULT = "English - United States [en-US]";
+
+		public const string CULTURE_DEFAULT = "en";
+
+		public const string SUBCULTURE_DEFAULT = "US";
+
+		private string[] possibleLanguages;
+
+		private string culture;
+
+		private string language;
+
+		private string subculture;
+
+		public string[] PossibleLanguages
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return this.possibleLanguages;
+			}
+		}
+
+		public string Culture
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return this.culture;
+			}
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			set
+			{
+				if (string.IsNullOrEmpty(value))
+				{
+					this.culture = "en";
+					this.subculture = "US";
+				}
+				else
+				{
+					this.culture = value;
+					if (this.subculture == null)
+					{
+						this.subculture = "";
+					}
+				}
+				this.language = this.GetLanguageFor(this.culture, this.subculture);
+			}
+		}
+
+		public string Language
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return this.language;
+			}
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			set
+			{
+				bool flag = false;
+				if (!string.IsNullOrEmpty(value))
+				{
+					for (int i = 0; i < this.possibleLanguages.Length; i++)
+					{
+						if (this.possibleLanguages[i] == value)
+						{
+							flag = true;
+							break;
+						}
+					}
+				}
+				if (flag)
+				{
+					this.language = value;
+					this.culture = this.ExtractCulture(value);
+					this.subculture = this.ExtractSubCulture(value);
+				}
+				else
+				{
+					this.Culture = "en";
+				}
+			}
+		}
+
+		public string Subculture
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return this.subculture;
+			}
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			set
+			{
+				if (string.IsNullOrEmpty(value))
+				{
+					this.subculture = "US";
+				}
+				else
+				{
+					this.subculture = value;
+				}
+				this.language = this.GetLanguageFor(this.culture, this.subculture);
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public LanguageSelection()
+		{
+			this.possibleLanguages = new string[]
+			{
+				"Afrikaans - [af]",
+				"Albanian - [sq]",
+				"Arabic - United Arab Emirates [ar-AE]",
+				"Arabic - Bahrain [ar-BH]",
+				"Arabic - Algeria [ar-DZ]",
+				"Arabic - Egypt [ar-EG]",
+				"Arabic - Iraq [ar-IQ]",
+				"Arabic - Jordan [ar-JO]",
+				"Arabic - Kuwait [ar-KW]",
+				"Arabic - Lebanon [ar-LB]",
+				"Arabic - Libya [ar-LY]",
+				"Arabic - Morocco [ar-MA]",
+				"Arabic - Oman [ar-OM]",
+				"Arabic - Qatar [ar-QA]",
+				"Arabic - Saudi Arabia [ar-SA]",
+				"Arabic - Syria [ar-SY]",
+				"Arabic - Tunisia [ar-TN]",
+				"Arabic - Yemen [ar-YE]",
+				"Arabic [ar]",
+				"Armenian [hy]",
+				"Azeri - Cyrillic [az-Cyrl-AZ]",
+				"Azeri - Latin [az-Latn-AZ]",
+				"Azeri - Cyrillic [az-AZ]",
+				"Azeri - Latin [az]",
+				"Basque [eu]",
+				"Belarusian [be]",
+				"Bengali - India [bn-IN]",
+				"Bulgarian [bg]",
+				"Catalan [ca]",
+				"Chinese - Hong Kong SAR [zh-HK]",
+				"Chinese - Macau SAR [zh-MO]",
+				"Chinese - China [zh-CN]",
+				"Chinese - Singapore [zh-SG]",
+				"Chinese - Taiwan [zh-TW]",
+				"Chinese - Simplified [zh-CHS]",
+				"Chinese - Traditional [zh-CHT]",
+				"Chinese - Simplified Legacy [zh-Hans]",
+				"Chinese - Traditional Legacy [zh-Hant]",
+				"Chinese [zh]",
+				"Croatian [hr]",
+				"Croatian - Bosnia and Herzegovina [hr-BA]",
+				"Czech [cs]",
+				"Danish [da]",
+				"Dutch - Belgium [nl-BE]",
+				"Dutch - Netherlands [nl]",
+				"Dutch - Netherlands [nl-NL]",
+				"English - Australia [en-AU]",
+				"English - Belize [en-BZ]",
+				"English - Canada [en-CA]",
+				"English - Caribbean [en-CB]",
+				"English - Ireland [en-IE]",
+				"English - Jamaica [en-JM]",
+				"English - New Zealand [en-NZ]",
+				"English - Philippines [en-PH]",
+				"English - South Africa [en-ZA]",
+				"English - Trinidad and Tobago [en-TT]",
+				"English - United Kingdom [en-GB]",
+				"English - United States [en-US]",
+				"English - Zimbabwe [en-ZW]",
+				"English [en]",
+				"Estonian [et]",
+				"Farsi [fa]",
+				"Faroese [fo]",
+				"Finnish [fi]",
+				"French - Belgium [fr-BE]",
+				"French - Canada [fr-CA]",
+				"French - France [fr-FR]",
+				"French - Luxembourg [fr-LU]",
+				"French - Switzerland [fr-CH]",
+				"French [fr]",
+				"Gaelic - Ireland [gd-IE]",
+				"Gaelic - Scotland [gd]",
+				"Gaelic - Ireland [gd-GB]",
+				"German - Austria [de-AT]",
+				"German - Germany [de-DE]",
+				"German - Liechtenstein [de-LI]",
+				"German - Luxembourg [de-LU]",
+				"German - Switzerland [de-CH]",
+				"German [de]",
+				"Georgian [ka]",
+				"Greek [el]",
+				"Hebrew [he]",
+				"Hindi [hi]",
+				"Hungarian [hu]",
+				"Icelandic [is]",
+				"Indonesian [id]",
+				"Italian - Italy [it-IT]",
+				"Italian - Switzerland [it-CH]",
+				"Italian [it]",
+				"Japanese [ja]",
+				"Kazakh [kk]",
+				"Konkani [kok]",
+				"Korean [ko]",
+				"Kyrgyz [ky]",
+				"Latvian [lv]",
+				"Lithuanian [lt]",
+				"Macedonian [mk-MK]",
+				"Macedonian [mk]",
+				"Malay - Brunei [ms-BN]",
+				"Malay - Malaysia [ms-MY]",
+				"Malay [ms]",
+				"Marathi [mr]",
+				"Mongolian [mn]",
+				"Norwegian - Bokml [nb-NO]",
+				"Norwegian - Nynorsk [nn-NO]",
+				"Portuguese - Brazil [pt-BR]",
+				"Portuguese - Portugal [pt-PT]",
+				"Portuguese [pt]",
+				"Punjabi [pa]",
+				"Quechua - Bolivia [quz-BO]",
+				"Quechua - Ecuador [quz-EC]",
+				"Quechua - Peru [quz-PE]",
+				"Quechua [quz]",
+				"Romanian - Moldova [ro-MO]",
+				"Romanian - Romania [ro]",
+				"Romanian - Romania [ro-RO]",
+				"Russian - Moldova [ru-MO]",
+				"Russian - Russia [ru]",
+				"Russian - Russia [ru-RU]",
+				"Sanskrit [sa]",
+				"Serbian - Cyrillic [sr-Cyrl-RS]",
+				"Serbian - Latin [sr-Latn-RS]",
+				"Serbian - Cyrillic [sr-RS]",
+				"Serbian - Latin [sr-CS]",
+				"Slovak [sk]",
+				"Slovenian [sl]",
+				"Spanish - Argentina [es-AR]",
+				"Spanish - Bolivia [es-BO]",
+				"Spanish - Chile [es-CL]",
+				"Spanish - Colombia [es-CO]",
+				"Spanish - Costa Rica [es-CR]",
+				"Spanish - Dominican Republic [es-DO]",
+				"Spanish - Ecuador [es-EC]",
+				"Spanish - El Salvador [es-SV]",
+				"Spanish Modern Sort - Spain [es-ES]",
+				"Spanish Traditional (BO) Sort - Spain [es-ES_tradnl]",
+				"Spanish - Guatemala [es-GT]",
+				"Spanish - Honduras [es-HN]",
+				"Spanish - Mexico [es-MX]",
+				"Spanish - Nicaragua [es-NI]",
+				"Spanish - Panama [es-PA]",
+				"Spanish - Paraguay [es-PY]",
+				"Spanish - Peru [es-PE]",
+				"Spanish Legacy (will not use) [es-ES-NS]",
+				"Spanish - Puerto Rico [es-PR]",
+				"Spanish - Spain [es]",
+				"Spanish - Uruguay [es-UY]",
+				"Spanish - Venezuela [es-VE]",
+				"Swahili [sw]",
+				"Swedish - Finland [sv-FI]",
+				"Swedish - Sweden [sv]",
+				"Swedish - Sweden [sv-SE]",
+				"Syriac [syr]",
+				"Tamil [ta]",
+				"Tatar [tt]",
+				"Telugu [te]",
+				"Thai [th]",
+				"Traditional Chinese [zh-TW]",
+				"Turkish [tr]",
+				"Ukrainian [uk]",
+				"Urdu [ur]",
+				"Uzbek - Cyrillic [uz-Cyrl-UZ]",
+				"Uzbek - Latin [uz-Latn-UZ]",
+				"Uzbek - Cyrillic [uz-UZ]",
+				"Uzbek - Latin [uz]",
+				"Vietnamese [vi]"
+			};
+			this.Language = LanguageSelection.LANGUAGE_DEFAULT;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public LanguageSelection(string culture, string language, string subculture)
+		{
+			this.possibleLanguages = new string[0];
+			this.culture = culture;
+			this.language = language;
+			this.subculture = subculture;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public LanguageSelection(string language) : this(null, language, null)
+		{
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public LanguageSelection(string culture, string subculture) : this(culture, null, subculture)
+		{
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public void SetLanguageFromCurrentUserSetting()
+		{
+			CultureInfo cultureInfo = Thread.CurrentThread.CurrentUICulture;
+			if (cultureInfo == null || string.IsNullOrEmpty(cultureInfo.Name))
+			{
+				cultureInfo = Thread.CurrentThread.CurrentCulture;
+			}
+			if (cultureInfo != null && !string.IsNullOrEmpty(cultureInfo.Name))
+			{
+				this.language = this.GetLanguageFor(cultureInfo.Name, null);
+				if (!string.IsNullOrEmpty(this.language))
+				{
+					this.culture = this.ExtractCulture(this.language);
+					this.subculture = this.ExtractSubCulture(this.language);
+					return;
+				}
+			}
+			this.culture = "en";
+			this.subculture = "US";
+			this.language = LanguageSelection.LANGUAGE_DEFAULT;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private string ExtractCulture(string language)
+		{
+			string result;
+			if (!string.IsNullOrEmpty(language))
+			{
+				int num = language.IndexOf("[");
+				int num2 = language.IndexOf("]");
+				if (num2 >= 0 && num >= 0 && num < language.Length && num2 < language.Length)
+				{
+					string text = language.Substring(num + 1, num2 - num - 1);
+					int num3 = text.IndexOf("-");
+					if (num3 >= 0)
+					{
+						result = text;
+						return result;
+					}
+					result = text.ToLower();
+					return result;
+				}
+			}
+			result = null;
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private string ExtractSubCulture(string language)
+		{
+			string result;
+			if (!string.IsNullOrEmpty(language))
+			{
+				int num = language.IndexOf("[");
+				int num2 = language.IndexOf("]");
+				if (num2 >= 0 && num >= 0 && num < language.Length && num2 < language.Length)
+				{
+					string text = language.Substring(num + 1, num2 - num - 1);
+					int num3 = text.IndexOf("-");
+					if (num3 >= 0 && text.Length > num3)
+					{
+						result = text.Substring(num3 + 1);
+						return result;
+					}
+				}
+			}
+			result = null;
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private string GetLanguageFor(string culture, string subculture)
+		{
+			if (string.IsNullOrEmpty(culture))
+			{
+				return null;
+			}
+			if (string.IsNullOrEmpty(subculture))
+			{
+				string result;
+				for (int i = 0; i < this.possibleLanguages.Length; i++)
+				{
+					result = this.possibleLanguages[i];
+					string text = this.ExtractCulture(result);
+					if (culture == text)
+					{
+						return result;
+					}
+				}
+				return null;
+			}
+			string result2;
+			for (int j = 0; j < this.possibleLanguages.Length; j++)
+			{
+				result2 = this.possibleLanguages[j];
+				string text2 = this.ExtractCulture(result2);
+				string text3 = this.ExtractSubCulture(result2);
+				if (culture == text2 && subculture == text3)
+				{
+					return result2;
+				}
+			}
+			return null;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override string ToString()
+		{
+			return this.language;
+		}
+	}
+}
+namespace AlbeLix.Language
+{
+	public class LanguageSelectionConverter2 : StringConverter
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override bool GetStandardValuesSupported(ITypeDescriptorContext context)
+		{
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
+		{
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+		{
+			return value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
+		{
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
+		{
+			return value;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
+		{
+			string[] standardValues = new LanguageSelection().PossibleLanguages;
+			return new TypeConverter.StandardValuesCollection(standardValues);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)
+		{
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public LanguageSelectionConverter2()
+		{
+		}
+	}
+}
+namespace AlbeLix.Encryption
+{
+	public class BasicEncryption
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string EncryptStringBase64(string s)
+		{
+			byte[] bytes = Encoding.UTF8.GetBytes(s);
+			return Convert.ToBase64String(bytes);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string DecryptStringBase64(string s)
+		{
+			byte[] bytes = Convert.FromBase64String(s);
+			return Encoding.UTF8.GetString(bytes);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public BasicEncryption()
+		{
+		}
+	}
+}
+namespace AlbeLix.Consts
+{
+	internal class GenericConsts
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public GenericConsts()
+		{
+		}
+
+		public const string ONLINE_CHECK1 = "http://www.obrotia.example";
+
+		public const string ONLINE_CHECK2 = "http://net.obrotia.example";
+	}
+}
+namespace AlbeLix.Language
+{
+	public class LanguageSelectionConverter : StringConverter
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override bool GetStandardValuesSupported(ITypeDescriptorContext context)
+		{
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
+		{
+			string[] standardValues = new LanguageSelection().PossibleLanguages;
+			return new TypeConverter.StandardValuesCollection(standardValues);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)
+		{
+			return true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public LanguageSelectionConverter()
+		{
+		}
+	}
+}
+namespace AlbeLix.Internet
+{
+	public class InternetTools
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static bool IsReachable(string webaddress)
+		{
+			bool result;
+			try
+			{
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(webaddress);
+				httpWebRequest.Timeout = 2500;
+				using ((HttpWebResponse)httpWebRequest.GetResponse())
+				{
+					result = true;
+				}
+			}
+			catch
+			{
+				result = false;
+			}
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static string DownloadURL(string webaddress)
+		{
+			string result = null;
+			try
+			{
+				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(webaddress);
+				httpWebRequest.UserAgent = "Obrotia";
+				using (HttpWebResponse httpWebResponse = (HttpWebResponse)httpWebRequest.GetResponse())
+				{
+					using (StreamReader streamReader = new StreamReader(httpWebResponse.GetResponseStream()))
+					{
+						result = streamReader.ReadToEnd();
+					}
+				}
+			}
+			catch
+			{
+			}
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static bool IsOnline()
+		{
+			InternetTools.finished = false;
+			InternetTools.online = false;
+			try
+			{
+				new Thread(new ThreadStart(InternetTools.ThreadBasedOnlineCheck))
+				{
+					IsBackground = true
+				}.Start();
+			}
+			catch
+			{
+			}
+			try
+			{
+				DateTime now = DateTime.Now;
+				while (!InternetTools.finished)
+				{
+					TimeSpan t = DateTime.Now - now;
+					if (t.TotalMilliseconds >= 5000.0)
+					{
+						break;
+					}
+					Thread.Sleep(50);
+				}
+			}
+			catch
+			{
+			}
+			return InternetTools.online;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static void ThreadBasedOnlineCheck()
+		{
+			bool flag = InternetTools.IsReachable("http://www.obrotia.example");
+			bool flag2 = InternetTools.IsReachable("http://net.obrotia.example");
+			if (flag || flag2)
+			{
+				InternetTools.online = true;
+			}
+			InternetTools.finished = true;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static bool IsEmailValid(string email)
+		{
+			string pattern = "^([a-zA-Z0-9_\\-\\.+]+)@([a-zA-Z0-9\\-\\.]+)\\.([a-zA-Z]{2,6})$";
+			return new Regex(pattern).Match(email).Success;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string GetDefaultBrowserPath()
+		{
+			string text = null;
+			try
+			{
+				using (RegistryKey registryKey = Registry.ClassesRoot.OpenSubKey("http\\shell\\open\\command", false))
+				{
+					if (registryKey != null)
+					{
+						text = registryKey.GetValue(null) as string;
+					}
+				}
+			}
+			catch
+			{
+			}
+			if (string.IsNullOrEmpty(text))
+			{
+				return "IExplore.exe";
+			}
+			return InternetTools.StringToPath(text);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private static string StringToPath(string str)
+		{
+			if (string.IsNullOrEmpty(str))
+			{
+				return str;
+			}
+			string text = str.Trim();
+			if (text.StartsWith("\""))
+			{
+				int num = text.IndexOf("\"", 1);
+				if (num > 1)
+				{
+					return text.Substring(1, num - 1);
+				}
+				return text.Trim(new char[] { '"' });
+			}
+			int num2 = text.ToLower().IndexOf(".exe");
+			if (num2 >= 0)
+			{
+				return text.Substring(0, num2 + 4);
+			}
+			return text;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static void OpenURL(string website)
+		{
+			try
+			{
+				if (website.EndsWith(".pdf"))
+				{
+					Process.Start(website);
+				}
+				else
+				{
+					ProcessStartInfo startInfo = new ProcessStartInfo
+					{
+						FileName = InternetTools.GetDefaultBrowserPath(),
+						Arguments = "\"" + website.Replace("\"", "%22") + "\""
+					};
+					Process.Start(startInfo);
+				}
+			}
+			catch
+			{
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public InternetTools()
+		{
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		static InternetTools()
+		{
+		}
+
+		private static bool online;
+
+		private static bool finished;
+	}
+}
+namespace AlbeLix.Internet
+{
+	public class PostSubmitter
+	{
+		public string Url
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return this.m_url;
+			}
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			set
+			{
+				this.m_url = value;
+			}
+		}
+
+		public NameValueCollection PostItems
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return this.m_values;
+			}
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			set
+			{
+				this.m_values = value;
+			}
+		}
+
+		public PostSubmitter.PostTypeEnum Type
+		{
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			get
+			{
+				return this.m_type;
+			}
+			[MethodImpl(MethodImplOptions.NoInlining)]
+			set
+			{
+				this.m_type = value;
+			}
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public PostSubmitter()
+		{
+			this.m_type = PostSubmitter.PostTypeEnum.Post;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public PostSubmitter(string url) : this()
+		{
+			this.m_url = url;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public PostSubmitter(string url, NameValueCollection values) : this(url)
+		{
+			this.m_values = values;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public string Post()
+		{
+			return this.Post(this.m_url);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public string Post(string url)
+		{
+			StringBuilder stringBuilder = null;
+			if (this.m_values != null)
+			{
+				foreach (string key in this.m_values.AllKeys)
+				{
+					this.EncodeAndAddItem(ref stringBuilder, key, this.m_values[key] ?? "");
+				}
+			}
+			return this.PostData(url, (stringBuilder != null) ? stringBuilder.ToString() : "");
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public string Post(string url, NameValueCollection values)
+		{
+			this.m_values = values;
+			return this.Post(url);
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private string PostData(string url, string postData)
+		{
+			string text;
+			if (this.m_type == PostSubmitter.PostTypeEnum.Post)
+			{
+				WebRequest webRequest = WebRequest.Create(new Uri(url));
+				webRequest.Proxy = null;
+				webRequest.ContentType = "application/x-www-form-urlencoded";
+				webRequest.Method = "POST";
+				byte[] bytes = Encoding.UTF8.GetBytes(postData);
+				webRequest.ContentLength = (long)bytes.Length;
+				Stream requestStream = webRequest.GetRequestStream();
+				requestStream.Write(bytes, 0, bytes.Length);
+				requestStream.Close();
+				string result;
+				using (StreamReader streamReader = new StreamReader(webRequest.GetResponse().GetResponseStream()))
+				{
+					text = streamReader.ReadToEnd();
+					result = text;
+				}
+				return result;
+			}
+			if (this.m_type == PostSubmitter.PostTypeEnum.Get)
+			{
+				WebRequest webRequest2 = WebRequest.Create(url + "?" + postData);
+				webRequest2.Proxy = null;
+				string result2;
+				using (StreamReader streamReader2 = new StreamReader(webRequest2.GetResponse().GetResponseStream()))
+				{
+					text = streamReader2.ReadToEnd();
+					result2 = text;
+				}
+				return result2;
+			}
+			text = "Invalid Request Type";
+			return text;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		private void EncodeAndAddItem(ref StringBuilder baseRequest, string key, string dataItem)
+		{
+			if (baseRequest == null)
+			{
+				baseRequest = new StringBuilder();
+			}
+			if (baseRequest.Length != 0)
+			{
+				baseRequest.Append("&");
+			}
+			baseRequest.Append(key);
+			baseRequest.Append("=");
+			baseRequest.Append(Uri.EscapeDataString(dataItem));
+		}
+
+		private string m_url;
+
+		private NameValueCollection m_values;
+
+		private PostSubmitter.PostTypeEnum m_type;
+
+		public enum PostTypeEnum
+		{
+			Get,
+			Post
+		}
+	}
+}
+namespace AlbeLix.Serialization
+{
+	public class StreamBasedSerializationHelper : SerializationHelper
+	{
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public static object Deserialize(Type type, Stream stream)
+		{
+			object result;
+			XmlReaderSettings settings = new XmlReaderSettings
+			{
+				DtdProcessing = DtdProcessing.Prohibit,
+				XmlResolver = null
+			};
+			using (XmlReader xmlReader = XmlReader.Create(stream, settings))
+			{
+				result = new XmlSerializer(type).Deserialize(xmlReader);
+			}
+			return result;
+		}
+
+		[MethodImpl(MethodImplOptions.NoInlining)]
+		public StreamBasedSerializationHelper()
+		{
+		}
+	}
+}
+namespace AlbeLix.Enums
+{
+	public enum LicenseTypeEnum
+	{
+		FREE = 100,
+		TEST = 200,
+		LITE = 300,
+		FULL = 400,
+		PLATINUM = 500,
+		INTERNAL = 1000
+	}
+}
