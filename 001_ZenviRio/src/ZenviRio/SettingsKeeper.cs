@@ -28,6 +28,16 @@ namespace ZenviRio
         {
             get { return appName; }
         }
+
+        /// <summary>
+        /// Gets the settings shared with the sibling programs, by key.
+        /// Setting the value of one stores it at once.
+        /// </summary>
+        /// <value>The sibling settings of this keeper's store.</value>
+        public SiblingSettings SiblingSettings
+        {
+            get { return new SiblingSettings(this); }
+        }
         #endregion
         #region Constructors
         public SettingsKeeper(ManagerType type, string appName)
@@ -169,6 +179,17 @@ namespace ZenviRio
         public SettingEntry GetEntry(string key)
         {
             return GetEntry(key, null);
+        }
+
+        /// <summary>
+        /// Returns the value of a setting shared with the sibling programs.
+        /// </summary>
+        /// <param name="key">Key of the setting, stored without a category.</param>
+        /// <returns>Returns the value stored under key otherwise null is returned.</returns>
+        public string GetSiblingSetting(string key)
+        {
+            SettingEntry se = GetEntry(key);
+            return se != null ? se.Value : null;
         }
 
         /// <summary>

@@ -63,7 +63,7 @@ namespace AbFlexTrans
             set => languageId = value;
         }
 
-        [TypeConverter(typeof(AbFlexTransEditor.LanguageSelectionConverter))]
+        [TypeConverter(typeof(AlbeLix.Language.LanguageSelectionConverter))]
         public string LanguageName
         {
             get => languageName;
