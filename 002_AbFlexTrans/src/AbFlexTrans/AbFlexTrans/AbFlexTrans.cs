@@ -67,7 +67,7 @@ namespace AbFlexTrans {
 			var executablePath = System.Reflection.Assembly.GetExecutingAssembly ().GetName ().CodeBase;
 
 			if (executablePath.StartsWith (@"file:///")) {
-				executablePath = executablePath.Substring (8);
+				executablePath = new Uri (executablePath).LocalPath;
 			}
 
 			var executableDirInfo = new DirectoryInfo (
@@ -122,10 +122,10 @@ namespace AbFlexTrans {
 					var folderName = folder.Name;
 
 					if (Directory.Exists (
-						Path.Combine (folder.FullName, @"Data\Languages"))) {
+						Path.Combine (folder.FullName, "Data", "Languages"))) {
 
 						var localLanguageDir = new DirectoryInfo (
-							Path.Combine (folder.FullName, @"Data\Languages"));
+							Path.Combine (folder.FullName, "Data", "Languages"));
 
 						foreach (var fi in localLanguageDir.GetFiles ()) {
 							var linf = ExtractFileInfo (fi);

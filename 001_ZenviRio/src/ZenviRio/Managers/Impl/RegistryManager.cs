@@ -214,7 +214,7 @@ namespace ZenviRio.Managers.Impl
                             {
                                 logger.Error(ex.Message + ": " + ex.StackTrace);
                             }
-                            retVal = new SettingEntry((string)key, category, (string)value, dateValue);
+                            retVal = new SettingEntry((string)key, cat, (string)value, dateValue);
                             break;
                         }
                     }

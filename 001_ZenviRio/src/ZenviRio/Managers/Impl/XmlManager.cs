@@ -220,12 +220,12 @@ namespace ZenviRio.Managers.Impl
 
         private string GetFileName()
         {
-            return GetFolderName() + @"\" + applicationName + ".xml";
+            return Path.Combine(GetFolderName(), applicationName + ".xml");
         }
 
         private string GetFolderName()
         {
-            return appDataFolder + @"\" + SettingsKeeper.COMPANY_NAME + "\\" + applicationName;
+            return Path.Combine(appDataFolder, SettingsKeeper.COMPANY_NAME, applicationName);
         }
 
         private bool InitFolderIfNecessary()
