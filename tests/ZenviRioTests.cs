@@ -18,7 +18,6 @@ namespace ZenviRio.Tests
         internal static void RemoveStore(ManagerType type, string appName)
         {
             string folder = new SettingsKeeper(type, appName).GetSettingLocation(true);
-            SettingsKeeper.RemoveSettingsFile(type, appName);
             if (type == ManagerType.MANAGER_TYPE_XML)
             {
                 Directory.Delete(folder, true);
@@ -30,6 +29,7 @@ namespace ZenviRio.Tests
             }
             else
             {
+                SettingsKeeper.RemoveSettingsFile(type, appName);
                 using (RegistryKey company = Registry.CurrentUser.OpenSubKey(@"SOFTWARE\" + SettingsKeeper.COMPANY_NAME))
                 {
                     if (company == null || company.SubKeyCount > 0 || company.ValueCount > 0)
