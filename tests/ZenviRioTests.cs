@@ -160,9 +160,10 @@ namespace ZenviRio.Tests
                 SettingsKeeper keeper = new SettingsKeeper(type, app);
                 keeper.SetEntry("k", "cat", "v");
                 Assert.Null(keeper.GetEntry("unknown"));
+                Assert.Null(keeper.GetEntry("k"));
+                Assert.Null(keeper.GetEntry("k", "other"));
                 if (type == ManagerType.MANAGER_TYPE_XML)
                 {
-                    Assert.Null(keeper.GetEntry("k"));
                     Assert.False(keeper.RemoveEntry("unknown"));
                 }
             }

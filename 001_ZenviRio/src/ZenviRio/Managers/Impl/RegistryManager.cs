@@ -214,7 +214,7 @@ namespace ZenviRio.Managers.Impl
                             {
                                 logger.Error(ex.Message + ": " + ex.StackTrace);
                             }
-                            retVal = new SettingEntry((string)key, cat, (string)value, dateValue);
+                            retVal = cat == (category ?? string.Empty) ? new SettingEntry((string)key, cat, (string)value, dateValue) : null;
                             break;
                         }
                     }
@@ -247,7 +247,7 @@ namespace ZenviRio.Managers.Impl
                             if (cat == category || category == null)
                             {
                                 string key = ExtractKey(name);
-                                SettingEntry e = GetEntry(key, category);
+                                SettingEntry e = GetEntry(key, cat);
                                 if (e != null)
                                 {
                                     list.Add(e);
@@ -283,7 +283,7 @@ namespace ZenviRio.Managers.Impl
                             if (cat == category || category == null)
                             {
                                 string key = ExtractKey(name);
-                                SettingEntry e = GetEntry(key, category);
+                                SettingEntry e = GetEntry(key, cat);
                                 if (e != null)
                                 {
                                     list.Add(e);
