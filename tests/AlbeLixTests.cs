@@ -102,8 +102,14 @@ namespace AlbeLix.Tests
 			Assert.Equal(LanguageSelection.LANGUAGE_DEFAULT, selection.Language);
 
 			selection.Language = "German - Germany [de-DE]";
-			Assert.Equal("de-DE", selection.Culture);
+			Assert.Equal("de", selection.Culture);
 			Assert.Equal("DE", selection.Subculture);
+			selection.Subculture = "AT";
+			Assert.Equal("German - Austria [de-AT]", selection.Language);
+
+			selection = new LanguageSelection("fr", "CA");
+			selection.Language = "German - Germany [de-DE]";
+			Assert.Equal("German - Germany [de-DE]", selection.Language);
 		}
 
 		[Fact]
@@ -116,6 +122,7 @@ namespace AlbeLix.Tests
 				LanguageSelection selection = new LanguageSelection();
 				selection.SetLanguageFromCurrentUserSetting();
 				Assert.Equal("French - Canada [fr-CA]", selection.Language);
+				Assert.Equal("fr", selection.Culture);
 				Assert.Equal("CA", selection.Subculture);
 			}
 			finally

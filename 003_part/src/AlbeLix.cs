@@ -343,7 +343,7 @@ namespace AlbeLix.Language
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public LanguageSelection(string culture, string language, string subculture)
 		{
-			this.possibleLanguages = new string[0];
+			this.possibleLanguages = new LanguageSelection().PossibleLanguages;
 			this.culture = culture;
 			this.language = language;
 			this.subculture = subculture;
@@ -369,7 +369,7 @@ namespace AlbeLix.Language
 			}
 			if (cultureInfo != null && !string.IsNullOrEmpty(cultureInfo.Name))
 			{
-				this.language = this.GetLanguageFor(cultureInfo.Name, null);
+				this.language = this.GetLanguageFor(this.ExtractCulture("[" + cultureInfo.Name + "]"), this.ExtractSubCulture("[" + cultureInfo.Name + "]"));
 				if (!string.IsNullOrEmpty(this.language))
 				{
 					this.culture = this.ExtractCulture(this.language);
@@ -396,7 +396,7 @@ namespace AlbeLix.Language
 					int num3 = text.IndexOf("-");
 					if (num3 >= 0)
 					{
-						result = text;
+						result = text.Substring(0, num3);
 						return result;
 					}
 					result = text.ToLower();
