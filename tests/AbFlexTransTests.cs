@@ -33,11 +33,12 @@ namespace AbFlexTrans.Tests {
 			Directory.Delete (extra, true);
 		}
 
-		private static void Write (string folder, string name, string culture, string subculture) {
+		private static void Write (string folder, string name, string culture, string subculture, int version = 0) {
 			var li = new LanguageInfo {
-				LanguageName = name, LanguageCultureName = culture, LanguageSubcultureName = subculture
+				LanguageName = name, LanguageCultureName = culture, LanguageSubcultureName = subculture, Version = version
 			};
 			li.Entries["Test.Hello"] = name;
+			li.Entries["Test.Version" + version] = name;
 			Assert.True (FlexTrans.WriteToFile (li, Path.Combine (folder, culture + ".xml")));
 		}
 
@@ -56,7 +57,9 @@ namespace AbFlexTrans.Tests {
 				Directory.CreateDirectory (local);
 				Directory.CreateDirectory (Path.Combine (sibling, "Data", "Languages"));
 				Write (local, "Italian - Italy [it-IT]", "it-IT", "IT");
+				Write (local, GERMAN, "de-DE", "DE", 1);
 				Write (Path.Combine (sibling, "Data", "Languages"), "French - France [fr-FR]", "fr-FR", "FR");
+				Write (Path.Combine (sibling, "Data", "Languages"), ENGLISH, "en-GB", "GB", 2);
 				File.WriteAllText (Path.Combine (extra, "notes.txt"), "not a language file");
 				Directory.SetCurrentDirectory (program);
 
@@ -65,10 +68,29 @@ namespace AbFlexTrans.Tests {
 				Assert.Equal (new [] { "(standard)", "(standard)", ENGLISH, "French - France [fr-FR]", GERMAN, "Italian - Italy [it-IT]" },
 					ft.AllLanguages.Select (l => l.LanguageName ?? "(standard)").OrderBy (n => n, StringComparer.Ordinal));
 				Assert.Equal ("French - France [fr-FR]", ft.CurrentLanguageInfo.LanguageName);
+
+				// a second file of a listed language is merged: the higher version is listed, with both files' entries
+				foreach (var li in new [] { ft.GetLanguage ("de-DE", "DE", true), ft.GetLanguage ("en-GB", "GB", true) }) {
+					Assert.Equal (li.LanguageCultureName == "de-DE" ? 1 : 2, li.Version);
+					Assert.Equal (new [] { "Test.Hello", "Test.Version0", "Test.Version" + li.Version }, li.Entries.Keys.OrderBy (k => k));
+					Assert.NotSame (li, li.BackupLanguage);
+				}
 			} finally {
 				Directory.SetCurrentDirectory (current);
 				Directory.Delete (local, true);
 				Directory.Delete (sibling, true);
+			}
+		}
+
+		[Fact]
+		public void AWorkingDirectoryWithLanguagesIsNotTheProgramsFolder () {
+			string current = Directory.GetCurrentDirectory ();
+			try {
+				Directory.CreateDirectory (Path.Combine (extra, "Languages"));
+				Directory.SetCurrentDirectory (extra);
+				Assert.Equal (GERMAN, Create ("de-DE").GetLanguage ("de-DE", "DE", true).LanguageName);
+			} finally {
+				Directory.SetCurrentDirectory (current);
 			}
 		}
 

@@ -103,7 +103,9 @@ namespace AbFlexTrans {
 							allLanguages.Add (linf);
 						} else {
 							var highestVersionLI = li.Version > linf.Version ? li : linf;
-							AddItemsToLanguageInfo (highestVersionLI, li, true);
+							AddItemsToLanguageInfo (highestVersionLI, highestVersionLI == li ? linf : li, highestVersionLI == li);
+							allLanguages.Remove (li);
+							allLanguages.Add (highestVersionLI);
 						}
 					}
 				}
@@ -149,7 +151,10 @@ namespace AbFlexTrans {
 									var highestVersionLI = li.Version > linf.Version ?
 										li : linf;
 
-									AddItemsToLanguageInfo (highestVersionLI, li, okayToOverwrite);
+									AddItemsToLanguageInfo (highestVersionLI, highestVersionLI == li ? linf : li,
+										okayToOverwrite && highestVersionLI == li);
+									allLanguages.Remove (li);
+									allLanguages.Add (highestVersionLI);
 								}
 							}
 						}
@@ -198,8 +203,8 @@ namespace AbFlexTrans {
 
 		public LanguageInfo GetStandardLanguage () => new LanguageInfo ();
 
-		public bool HasLocalLanguage () => Directory.Exists (
-			Path.Combine (Directory.GetCurrentDirectory (), "Languages"));
+		public bool HasLocalLanguage () => Directory.Exists (Path.Combine (Path.GetDirectoryName (
+			new Uri (System.Reflection.Assembly.GetExecutingAssembly ().GetName ().CodeBase).LocalPath), "Languages"));
 
 		// AutoGuessing by local CultureInfo.CurrentCulture.Name
 		public LanguageInfo GetBestLanguageAutoGuess () {
