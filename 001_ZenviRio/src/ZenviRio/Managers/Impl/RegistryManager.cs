@@ -200,21 +200,20 @@ namespace ZenviRio.Managers.Impl
                             var cat = val != null ? val.ToString() : string.Empty;
                             var valName = key + TEXT_VALUE_EXTENSION;
                             var dateValueName = key + DATE_VALUE_EXTENSION;
-                            var value = k.GetValue(valName) != null ? k.GetValue(valName) : null;
+                            var value = k.GetValue(valName);
                             DateTime? dateValue = null;
                             try
                             {
                                 if(k.GetValue(dateValueName) != null)
                                 {
-                                    var datetime = DateTime.ParseExact(k.GetValue(dateValueName).ToString(), "dd.MM.yyyy HH:mm:ss", null);
-                                    dateValue = datetime;
+                                    dateValue = DateTime.ParseExact(k.GetValue(dateValueName).ToString(), "dd.MM.yyyy HH:mm:ss", null);
                                 }
                             }
                             catch(Exception ex)
                             {
                                 logger.Error(ex.Message + ": " + ex.StackTrace);
                             }
-                            retVal = cat == (category ?? string.Empty) ? new SettingEntry((string)key, cat, (string)value, dateValue) : null;
+                            retVal = cat == (category ?? string.Empty) ? new SettingEntry(key, cat, (string)value, dateValue) : null;
                             break;
                         }
                     }

@@ -137,8 +137,7 @@ namespace ZenviRio.Managers.Impl
             SettingEntry entry = entries.Find(e => e.Key == se.Key && e.Category == se.Category);
             if (entry != null)
             {
-                SettingEntry foundEntry = entries.Find(e => e.Key == se.Key && e.Category == se.Category);
-                retVal = entries.RemoveAll(e => ReferenceEquals(e, foundEntry)) > 0;
+                retVal = entries.RemoveAll(e => ReferenceEquals(e, entry)) > 0;
                 Save();
             }
             return retVal;
