@@ -87,9 +87,7 @@ namespace AbFlexTrans {
 			}
 
 			if (Directory.Exists (additionalDirectory)) {
-				var localDirInfo = new DirectoryInfo (additionalDirectory);
-				var localLanguageDir = new DirectoryInfo (
-					localDirInfo.FullName);
+				var localLanguageDir = new DirectoryInfo (additionalDirectory);
 
 				foreach (var fi in localLanguageDir.GetFiles ()) {
 					var linf = ExtractFileInfo (fi);
@@ -240,7 +238,6 @@ namespace AbFlexTrans {
 		}
 
 		public LanguageInfo GetLanguage (string culture, string subculture, bool exactMatchOnly) {
-			LanguageInfo val = GetStandardLanguage ();
 			if (CurrentLanguageInfo != null && CurrentLanguageInfo.LanguageSubcultureName == subculture &&
 				CurrentLanguageInfo.LanguageCultureName == culture) {
 				return CurrentLanguageInfo;
@@ -252,14 +249,14 @@ namespace AbFlexTrans {
 			}
 
 			if (!exactMatchOnly) {
-				foreach (var item2 in allLanguages) {
-					if (item2.LanguageCultureName == culture) {
-						return item2;
+				foreach (var item in allLanguages) {
+					if (item.LanguageCultureName == culture) {
+						return item;
 					}
 				}
 			}
 
-			return val;
+			return GetStandardLanguage ();
 		}
 
 		#endregion
