@@ -13,6 +13,7 @@ using System.Threading;
 using System.Xml;
 using System.Xml.Serialization;
 using Microsoft.Win32;
+using AlbeLix.Consts;
 namespace AlbeLix.Serialization
 {
 	public class SerializationHelper
@@ -93,8 +94,8 @@ namespace AlbeLix.Language
 			{
 				if (string.IsNullOrEmpty(value))
 				{
-					this.culture = "en";
-					this.subculture = "US";
+					this.culture = LanguageSelection.CULTURE_DEFAULT;
+					this.subculture = LanguageSelection.SUBCULTURE_DEFAULT;
 				}
 				else
 				{
@@ -118,19 +119,19 @@ namespace AlbeLix.Language
 			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
-				bool flag = false;
+				bool isPossibleLanguage = false;
 				if (!string.IsNullOrEmpty(value))
 				{
 					for (int i = 0; i < this.possibleLanguages.Length; i++)
 					{
 						if (this.possibleLanguages[i] == value)
 						{
-							flag = true;
+							isPossibleLanguage = true;
 							break;
 						}
 					}
 				}
-				if (flag)
+				if (isPossibleLanguage)
 				{
 					this.language = value;
 					this.culture = this.ExtractCulture(value);
@@ -138,7 +139,7 @@ namespace AlbeLix.Language
 				}
 				else
 				{
-					this.Culture = "en";
+					this.Culture = LanguageSelection.CULTURE_DEFAULT;
 				}
 			}
 		}
@@ -155,7 +156,7 @@ namespace AlbeLix.Language
 			{
 				if (string.IsNullOrEmpty(value))
 				{
-					this.subculture = "US";
+					this.subculture = LanguageSelection.SUBCULTURE_DEFAULT;
 				}
 				else
 				{
@@ -377,57 +378,50 @@ namespace AlbeLix.Language
 					return;
 				}
 			}
-			this.culture = "en";
-			this.subculture = "US";
+			this.culture = LanguageSelection.CULTURE_DEFAULT;
+			this.subculture = LanguageSelection.SUBCULTURE_DEFAULT;
 			this.language = LanguageSelection.LANGUAGE_DEFAULT;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string ExtractCulture(string language)
 		{
-			string result;
 			if (!string.IsNullOrEmpty(language))
 			{
-				int num = language.IndexOf("[");
-				int num2 = language.IndexOf("]");
-				if (num2 >= 0 && num >= 0 && num < language.Length && num2 < language.Length)
+				int open = language.IndexOf("[");
+				int close = language.IndexOf("]");
+				if (close >= 0 && open >= 0 && open < language.Length && close < language.Length)
 				{
-					string text = language.Substring(num + 1, num2 - num - 1);
-					int num3 = text.IndexOf("-");
-					if (num3 >= 0)
+					string tag = language.Substring(open + 1, close - open - 1);
+					int dash = tag.IndexOf("-");
+					if (dash >= 0)
 					{
-						result = text.Substring(0, num3);
-						return result;
+						return tag.Substring(0, dash);
 					}
-					result = text.ToLower();
-					return result;
+					return tag.ToLower();
 				}
 			}
-			result = null;
-			return result;
+			return null;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string ExtractSubCulture(string language)
 		{
-			string result;
 			if (!string.IsNullOrEmpty(language))
 			{
-				int num = language.IndexOf("[");
-				int num2 = language.IndexOf("]");
-				if (num2 >= 0 && num >= 0 && num < language.Length && num2 < language.Length)
+				int open = language.IndexOf("[");
+				int close = language.IndexOf("]");
+				if (close >= 0 && open >= 0 && open < language.Length && close < language.Length)
 				{
-					string text = language.Substring(num + 1, num2 - num - 1);
-					int num3 = text.IndexOf("-");
-					if (num3 >= 0 && text.Length > num3)
+					string tag = language.Substring(open + 1, close - open - 1);
+					int dash = tag.IndexOf("-");
+					if (dash >= 0 && tag.Length > dash)
 					{
-						result = text.Substring(num3 + 1);
-						return result;
+						return tag.Substring(dash + 1);
 					}
 				}
 			}
-			result = null;
-			return result;
+			return null;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -439,27 +433,25 @@ namespace AlbeLix.Language
 			}
 			if (string.IsNullOrEmpty(subculture))
 			{
-				string result;
 				for (int i = 0; i < this.possibleLanguages.Length; i++)
 				{
-					result = this.possibleLanguages[i];
-					string text = this.ExtractCulture(result);
-					if (culture == text)
+					string possibleLanguage = this.possibleLanguages[i];
+					string possibleCulture = this.ExtractCulture(possibleLanguage);
+					if (culture == possibleCulture)
 					{
-						return result;
+						return possibleLanguage;
 					}
 				}
 				return null;
 			}
-			string result2;
 			for (int j = 0; j < this.possibleLanguages.Length; j++)
 			{
-				result2 = this.possibleLanguages[j];
-				string text2 = this.ExtractCulture(result2);
-				string text3 = this.ExtractSubCulture(result2);
-				if (culture == text2 && subculture == text3)
+				string possibleLanguage = this.possibleLanguages[j];
+				string possibleCulture = this.ExtractCulture(possibleLanguage);
+				string possibleSubculture = this.ExtractSubCulture(possibleLanguage);
+				if (culture == possibleCulture && subculture == possibleSubculture)
 				{
-					return result2;
+					return possibleLanguage;
 				}
 			}
 			return null;
@@ -655,11 +647,10 @@ namespace AlbeLix.Internet
 			}
 			try
 			{
-				DateTime now = DateTime.Now;
+				DateTime start = DateTime.Now;
 				while (!InternetTools.finished)
 				{
-					TimeSpan t = DateTime.Now - now;
-					if (t.TotalMilliseconds >= 5000.0)
+					if ((DateTime.Now - start).TotalMilliseconds >= 5000.0)
 					{
 						break;
 					}
@@ -675,9 +666,9 @@ namespace AlbeLix.Internet
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void ThreadBasedOnlineCheck()
 		{
-			bool flag = InternetTools.IsReachable("http://www.obrotia.example");
-			bool flag2 = InternetTools.IsReachable("http://net.obrotia.example");
-			if (flag || flag2)
+			bool firstReachable = InternetTools.IsReachable(GenericConsts.ONLINE_CHECK1);
+			bool secondReachable = InternetTools.IsReachable(GenericConsts.ONLINE_CHECK2);
+			if (firstReachable || secondReachable)
 			{
 				InternetTools.online = true;
 			}
@@ -694,25 +685,25 @@ namespace AlbeLix.Internet
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetDefaultBrowserPath()
 		{
-			string text = null;
+			string command = null;
 			try
 			{
 				using (RegistryKey registryKey = Registry.ClassesRoot.OpenSubKey("http\\shell\\open\\command", false))
 				{
 					if (registryKey != null)
 					{
-						text = registryKey.GetValue(null) as string;
+						command = registryKey.GetValue(null) as string;
 					}
 				}
 			}
 			catch
 			{
 			}
-			if (string.IsNullOrEmpty(text))
+			if (string.IsNullOrEmpty(command))
 			{
 				return "IExplore.exe";
 			}
-			return InternetTools.StringToPath(text);
+			return InternetTools.StringToPath(command);
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -722,22 +713,22 @@ namespace AlbeLix.Internet
 			{
 				return str;
 			}
-			string text = str.Trim();
-			if (text.StartsWith("\""))
+			string trimmed = str.Trim();
+			if (trimmed.StartsWith("\""))
 			{
-				int num = text.IndexOf("\"", 1);
-				if (num > 1)
+				int closingQuote = trimmed.IndexOf("\"", 1);
+				if (closingQuote > 1)
 				{
-					return text.Substring(1, num - 1);
+					return trimmed.Substring(1, closingQuote - 1);
 				}
-				return text.Trim(new char[] { '"' });
+				return trimmed.Trim(new char[] { '"' });
 			}
-			int num2 = text.ToLower().IndexOf(".exe");
-			if (num2 >= 0)
+			int exeIndex = trimmed.ToLower().IndexOf(".exe");
+			if (exeIndex >= 0)
 			{
-				return text.Substring(0, num2 + 4);
+				return trimmed.Substring(0, exeIndex + 4);
 			}
-			return text;
+			return trimmed;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
