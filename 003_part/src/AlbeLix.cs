@@ -21,19 +21,16 @@ namespace AlbeLix.Serialization
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool Serialize(object o, string file)
 		{
-			bool result;
 			using (FileStream fileStream = new FileStream(file, FileMode.Create, FileAccess.Write))
 			{
 				new XmlSerializer(o.GetType()).Serialize(fileStream, o);
-				result = true;
 			}
-			return result;
+			return true;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static object Deserialize(Type type, string file)
 		{
-			object result;
 			using (FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read))
 			{
 				XmlReaderSettings settings = new XmlReaderSettings
@@ -43,10 +40,9 @@ namespace AlbeLix.Serialization
 				};
 				using (XmlReader xmlReader = XmlReader.Create(fileStream, settings))
 				{
-					result = new XmlSerializer(type).Deserialize(xmlReader);
+					return new XmlSerializer(type).Deserialize(xmlReader);
 				}
 			}
-			return result;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -591,21 +587,19 @@ namespace AlbeLix.Internet
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool IsReachable(string webaddress)
 		{
-			bool result;
 			try
 			{
 				HttpWebRequest httpWebRequest = (HttpWebRequest)WebRequest.Create(webaddress);
 				httpWebRequest.Timeout = 2500;
-				using ((HttpWebResponse)httpWebRequest.GetResponse())
+				using (httpWebRequest.GetResponse())
 				{
-					result = true;
+					return true;
 				}
 			}
 			catch
 			{
-				result = false;
+				return false;
 			}
-			return result;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -864,7 +858,6 @@ namespace AlbeLix.Internet
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string PostData(string url, string postData)
 		{
-			string text;
 			if (this.m_type == PostSubmitter.PostTypeEnum.Post)
 			{
 				WebRequest webRequest = WebRequest.Create(new Uri(url));
@@ -872,32 +865,25 @@ namespace AlbeLix.Internet
 				webRequest.ContentType = "application/x-www-form-urlencoded";
 				webRequest.Method = "POST";
 				byte[] bytes = Encoding.UTF8.GetBytes(postData);
-				webRequest.ContentLength = (long)bytes.Length;
+				webRequest.ContentLength = bytes.Length;
 				Stream requestStream = webRequest.GetRequestStream();
 				requestStream.Write(bytes, 0, bytes.Length);
 				requestStream.Close();
-				string result;
 				using (StreamReader streamReader = new StreamReader(webRequest.GetResponse().GetResponseStream()))
 				{
-					text = streamReader.ReadToEnd();
-					result = text;
+					return streamReader.ReadToEnd();
 				}
-				return result;
 			}
 			if (this.m_type == PostSubmitter.PostTypeEnum.Get)
 			{
-				WebRequest webRequest2 = WebRequest.Create(url + "?" + postData);
-				webRequest2.Proxy = null;
-				string result2;
-				using (StreamReader streamReader2 = new StreamReader(webRequest2.GetResponse().GetResponseStream()))
+				WebRequest webRequest = WebRequest.Create(url + "?" + postData);
+				webRequest.Proxy = null;
+				using (StreamReader streamReader = new StreamReader(webRequest.GetResponse().GetResponseStream()))
 				{
-					text = streamReader2.ReadToEnd();
-					result2 = text;
+					return streamReader.ReadToEnd();
 				}
-				return result2;
 			}
-			text = "Invalid Request Type";
-			return text;
+			return "Invalid Request Type";
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
@@ -936,7 +922,6 @@ namespace AlbeLix.Serialization
 		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static object Deserialize(Type type, Stream stream)
 		{
-			object result;
 			XmlReaderSettings settings = new XmlReaderSettings
 			{
 				DtdProcessing = DtdProcessing.Prohibit,
@@ -944,9 +929,8 @@ namespace AlbeLix.Serialization
 			};
 			using (XmlReader xmlReader = XmlReader.Create(stream, settings))
 			{
-				result = new XmlSerializer(type).Deserialize(xmlReader);
+				return new XmlSerializer(type).Deserialize(xmlReader);
 			}
-			return result;
 		}
 
 		[MethodImpl(MethodImplOptions.NoInlining)]
