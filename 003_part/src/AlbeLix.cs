@@ -6,7 +6,6 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
-using System.Runtime.CompilerServices;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading;
@@ -18,7 +17,6 @@ namespace AlbeLix.Serialization
 {
 	public class SerializationHelper
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool Serialize(object o, string file)
 		{
 			using (FileStream fileStream = new FileStream(file, FileMode.Create, FileAccess.Write))
@@ -28,7 +26,6 @@ namespace AlbeLix.Serialization
 			return true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static object Deserialize(Type type, string file)
 		{
 			using (FileStream fileStream = new FileStream(file, FileMode.Open, FileAccess.Read))
@@ -43,11 +40,6 @@ namespace AlbeLix.Serialization
 					return new XmlSerializer(type).Deserialize(xmlReader);
 				}
 			}
-		}
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public SerializationHelper()
-		{
 		}
 	}
 }
@@ -71,7 +63,6 @@ namespace AlbeLix.Language
 
 		public string[] PossibleLanguages
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return this.possibleLanguages;
@@ -80,12 +71,10 @@ namespace AlbeLix.Language
 
 		public string Culture
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return this.culture;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				if (string.IsNullOrEmpty(value))
@@ -107,12 +96,10 @@ namespace AlbeLix.Language
 
 		public string Language
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return this.language;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				bool isPossibleLanguage = false;
@@ -142,12 +129,10 @@ namespace AlbeLix.Language
 
 		public string Subculture
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return this.subculture;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				if (string.IsNullOrEmpty(value))
@@ -162,7 +147,6 @@ namespace AlbeLix.Language
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public LanguageSelection()
 		{
 			this.possibleLanguages = new string[]
@@ -337,7 +321,6 @@ namespace AlbeLix.Language
 			this.Language = LanguageSelection.LANGUAGE_DEFAULT;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public LanguageSelection(string culture, string language, string subculture)
 		{
 			this.possibleLanguages = new LanguageSelection().PossibleLanguages;
@@ -346,17 +329,14 @@ namespace AlbeLix.Language
 			this.subculture = subculture;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public LanguageSelection(string language) : this(null, language, null)
 		{
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public LanguageSelection(string culture, string subculture) : this(culture, null, subculture)
 		{
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public void SetLanguageFromCurrentUserSetting()
 		{
 			CultureInfo cultureInfo = Thread.CurrentThread.CurrentUICulture;
@@ -379,7 +359,6 @@ namespace AlbeLix.Language
 			this.language = LanguageSelection.LANGUAGE_DEFAULT;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string ExtractCulture(string language)
 		{
 			if (!string.IsNullOrEmpty(language))
@@ -400,7 +379,6 @@ namespace AlbeLix.Language
 			return null;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string ExtractSubCulture(string language)
 		{
 			if (!string.IsNullOrEmpty(language))
@@ -420,7 +398,6 @@ namespace AlbeLix.Language
 			return null;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string GetLanguageFor(string culture, string subculture)
 		{
 			if (string.IsNullOrEmpty(culture))
@@ -453,7 +430,6 @@ namespace AlbeLix.Language
 			return null;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override string ToString()
 		{
 			return this.language;
@@ -464,52 +440,40 @@ namespace AlbeLix.Language
 {
 	public class LanguageSelectionConverter2 : StringConverter
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool GetStandardValuesSupported(ITypeDescriptorContext context)
 		{
 			return true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool CanConvertFrom(ITypeDescriptorContext context, Type sourceType)
 		{
 			return true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
 		{
 			return value;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool CanConvertTo(ITypeDescriptorContext context, Type destinationType)
 		{
 			return true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destinationType)
 		{
 			return value;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
 		{
 			string[] standardValues = new LanguageSelection().PossibleLanguages;
 			return new TypeConverter.StandardValuesCollection(standardValues);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)
 		{
 			return true;
-		}
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public LanguageSelectionConverter2()
-		{
 		}
 	}
 }
@@ -517,23 +481,16 @@ namespace AlbeLix.Encryption
 {
 	public class BasicEncryption
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string EncryptStringBase64(string s)
 		{
 			byte[] bytes = Encoding.UTF8.GetBytes(s);
 			return Convert.ToBase64String(bytes);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string DecryptStringBase64(string s)
 		{
 			byte[] bytes = Convert.FromBase64String(s);
 			return Encoding.UTF8.GetString(bytes);
-		}
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public BasicEncryption()
-		{
 		}
 	}
 }
@@ -541,11 +498,6 @@ namespace AlbeLix.Consts
 {
 	internal class GenericConsts
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public GenericConsts()
-		{
-		}
-
 		public const string ONLINE_CHECK1 = "http://www.obrotia.example";
 
 		public const string ONLINE_CHECK2 = "http://net.obrotia.example";
@@ -555,28 +507,20 @@ namespace AlbeLix.Language
 {
 	public class LanguageSelectionConverter : StringConverter
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool GetStandardValuesSupported(ITypeDescriptorContext context)
 		{
 			return true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override TypeConverter.StandardValuesCollection GetStandardValues(ITypeDescriptorContext context)
 		{
 			string[] standardValues = new LanguageSelection().PossibleLanguages;
 			return new TypeConverter.StandardValuesCollection(standardValues);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public override bool GetStandardValuesExclusive(ITypeDescriptorContext context)
 		{
 			return true;
-		}
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public LanguageSelectionConverter()
-		{
 		}
 	}
 }
@@ -584,7 +528,6 @@ namespace AlbeLix.Internet
 {
 	public class InternetTools
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool IsReachable(string webaddress)
 		{
 			try
@@ -602,7 +545,6 @@ namespace AlbeLix.Internet
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static string DownloadURL(string webaddress)
 		{
 			string result = null;
@@ -624,7 +566,6 @@ namespace AlbeLix.Internet
 			return result;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool IsOnline()
 		{
 			InternetTools.finished = false;
@@ -657,7 +598,6 @@ namespace AlbeLix.Internet
 			return InternetTools.online;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static void ThreadBasedOnlineCheck()
 		{
 			bool firstReachable = InternetTools.IsReachable(GenericConsts.ONLINE_CHECK1);
@@ -669,14 +609,12 @@ namespace AlbeLix.Internet
 			InternetTools.finished = true;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static bool IsEmailValid(string email)
 		{
 			string pattern = "^([a-zA-Z0-9_\\-\\.+]+)@([a-zA-Z0-9\\-\\.]+)\\.([a-zA-Z]{2,6})$";
 			return new Regex(pattern).Match(email).Success;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string GetDefaultBrowserPath()
 		{
 			string command = null;
@@ -700,7 +638,6 @@ namespace AlbeLix.Internet
 			return InternetTools.StringToPath(command);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private static string StringToPath(string str)
 		{
 			if (string.IsNullOrEmpty(str))
@@ -725,7 +662,6 @@ namespace AlbeLix.Internet
 			return trimmed;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static void OpenURL(string website)
 		{
 			try
@@ -749,16 +685,6 @@ namespace AlbeLix.Internet
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public InternetTools()
-		{
-		}
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		static InternetTools()
-		{
-		}
-
 		private static bool online;
 
 		private static bool finished;
@@ -770,12 +696,10 @@ namespace AlbeLix.Internet
 	{
 		public string Url
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return this.m_url;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				this.m_url = value;
@@ -784,12 +708,10 @@ namespace AlbeLix.Internet
 
 		public NameValueCollection PostItems
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return this.m_values;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				this.m_values = value;
@@ -798,43 +720,36 @@ namespace AlbeLix.Internet
 
 		public PostSubmitter.PostTypeEnum Type
 		{
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			get
 			{
 				return this.m_type;
 			}
-			[MethodImpl(MethodImplOptions.NoInlining)]
 			set
 			{
 				this.m_type = value;
 			}
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public PostSubmitter()
 		{
 			this.m_type = PostSubmitter.PostTypeEnum.Post;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public PostSubmitter(string url) : this()
 		{
 			this.m_url = url;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public PostSubmitter(string url, NameValueCollection values) : this(url)
 		{
 			this.m_values = values;
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string Post()
 		{
 			return this.Post(this.m_url);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string Post(string url)
 		{
 			StringBuilder stringBuilder = null;
@@ -848,14 +763,12 @@ namespace AlbeLix.Internet
 			return this.PostData(url, (stringBuilder != null) ? stringBuilder.ToString() : "");
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public string Post(string url, NameValueCollection values)
 		{
 			this.m_values = values;
 			return this.Post(url);
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private string PostData(string url, string postData)
 		{
 			if (this.m_type == PostSubmitter.PostTypeEnum.Post)
@@ -886,7 +799,6 @@ namespace AlbeLix.Internet
 			return "Invalid Request Type";
 		}
 
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		private void EncodeAndAddItem(ref StringBuilder baseRequest, string key, string dataItem)
 		{
 			if (baseRequest == null)
@@ -919,7 +831,6 @@ namespace AlbeLix.Serialization
 {
 	public class StreamBasedSerializationHelper : SerializationHelper
 	{
-		[MethodImpl(MethodImplOptions.NoInlining)]
 		public static object Deserialize(Type type, Stream stream)
 		{
 			XmlReaderSettings settings = new XmlReaderSettings
@@ -931,11 +842,6 @@ namespace AlbeLix.Serialization
 			{
 				return new XmlSerializer(type).Deserialize(xmlReader);
 			}
-		}
-
-		[MethodImpl(MethodImplOptions.NoInlining)]
-		public StreamBasedSerializationHelper()
-		{
 		}
 	}
 }
